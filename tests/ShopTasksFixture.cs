@@ -1,4 +1,5 @@
 using System.Linq.Expressions;
+using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Quartz;
@@ -17,6 +18,8 @@ namespace QuaviNia.XTime.Shop.Tasks.Tests;
 /// </summary>
 public class ShopTasksFixture : IAsyncLifetime
 {
+    private readonly string _databasePath = Path.Combine(Path.GetTempPath(), $"shop-tasks-{Guid.NewGuid():N}.db");
+
     public IAbpApplicationWithInternalServiceProvider Application { get; private set; } = null!;
 
     /// <summary>
@@ -26,7 +29,7 @@ public class ShopTasksFixture : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        Environment.SetEnvironmentVariable("ConnectionStrings__Default", $"Data Source={Path.Combine(Path.GetTempPath(), $"shop-tasks-{Guid.NewGuid():N}.db")}");
+        Environment.SetEnvironmentVariable("ConnectionStrings__Default", $"Data Source={_databasePath}");
         TenantId = Guid.Parse(ConfigHelper.Configuration["DefaultData:TenantId"]!);
         Application = await Program.CreateApplicationAsync();
         await Application.InitializeAsync();
@@ -36,6 +39,8 @@ public class ShopTasksFixture : IAsyncLifetime
     {
         await Application.ShutdownAsync();
         Application.Dispose();
+        SqliteConnection.ClearAllPools();
+        File.Delete(_databasePath);
     }
 
     /// <summary>

@@ -33,7 +33,8 @@ public class ShopDistributionAppService : IShopDistributionAppService, ITransien
     {
         var orders = await _ordersRepository.GetListAsync(x => x.Status == OrderStatus.已签收 && x.SignTime >= begin && x.SignTime <= end
             && x.SiteCode == siteCode && x.DistributorId != null);
-        var orderIds = orders.Select(x => x.Id).ToList();
+        var distributorIds = orders.ToDictionary(x => x.Id, x => x.DistributorId!.Value);
+        var orderIds = distributorIds.Keys.ToList();
         var orderGoods = await _orderGoodsRepository.GetListAsync(x => orderIds.Contains(x.OrderId));
         var orderGoodsIds = orderGoods.Select(x => x.Id).ToList();
         var paidOrderGoodsIds = (await _distributionCommissionRepository.GetListAsync(x => orderGoodsIds.Contains(x.OrderGoodsId)))
@@ -43,7 +44,7 @@ public class ShopDistributionAppService : IShopDistributionAppService, ITransien
         {
             OrderId = x.OrderId,
             OrderGoodsId = x.Id,
-            DistributorId = orders.Single(o => o.Id == x.OrderId).DistributorId!.Value,
+            DistributorId = distributorIds[x.OrderId],
             SiteCode = siteCode,
             Amount = x.Price * x.Count * x.CommissionRate
         }).ToList();

@@ -1,4 +1,6 @@
 // Stand-in for ABP's Volo.Abp.MultiTenancy packages, which are not served here.
+using Volo.Abp.DependencyInjection;
+
 namespace Volo.Abp.MultiTenancy;
 
 /// <summary>
@@ -31,7 +33,7 @@ public interface ICurrentTenant
 /// <summary>
 /// Keeps the current tenant per asynchronous flow.
 /// </summary>
-public class CurrentTenant : ICurrentTenant, Volo.Abp.DependencyInjection.ISingletonDependency
+public class CurrentTenant : ICurrentTenant, ISingletonDependency
 {
     private readonly AsyncLocal<Guid?> _id = new();
 
