@@ -49,9 +49,8 @@ public abstract class AbpDbContext<TDbContext> : DbContext where TDbContext : Db
             {
                 modelBuilder.Entity(clrType).Property<Dictionary<string, object?>>("ExtraProperties").HasConversion(
                     x => ToJson(x),
-                    x => JsonSerializer.Deserialize<Dictionary<string, object?>>(x, (JsonSerializerOptions?)null)!,
-                    new ValueComparer<Dictionary<string, object?>>((a, b) => ToJson(a) == ToJson(b), x => ToJson(x).GetHashCode(),
-                        x => JsonSerializer.Deserialize<Dictionary<string, object?>>(ToJson(x), (JsonSerializerOptions?)null)!));
+                    x => FromJson(x),
+                    new ValueComparer<Dictionary<string, object?>>((a, b) => ToJson(a) == ToJson(b), x => ToJson(x).GetHashCode(), x => FromJson(ToJson(x))));
             }
         }
     }
@@ -59,6 +58,11 @@ public abstract class AbpDbContext<TDbContext> : DbContext where TDbContext : Db
     private static string ToJson(Dictionary<string, object?>? extraProperties)
     {
         return JsonSerializer.Serialize(extraProperties);
+    }
+
+    private static Dictionary<string, object?> FromJson(string json)
+    {
+        return JsonSerializer.Deserialize<Dictionary<string, object?>>(json)!;
     }
 
     private void ConfigureTenantFilter<TEntity>(ModelBuilder modelBuilder) where TEntity : class, IMultiTenant
