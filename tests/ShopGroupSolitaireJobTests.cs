@@ -49,7 +49,7 @@ public class ShopGroupSolitaireJobTests
 
         var counted = await _fixture.FindAsync<GroupSolitaire>(groupSolitaire.Id);
         Assert.Equal(2, counted.JoinCount);
-        Assert.Equal(2, (await _fixture.FindAsync<GroupSolitaireGoods>(goods.Id)).PurchaseCount);
+        Assert.Equal(6, (await _fixture.FindAsync<GroupSolitaireGoods>(goods.Id)).PurchaseCount);
         var buyers = JsonConvert.DeserializeObject<List<ShopGroupSolitaireGoodsConfig>>(counted.OrderGoodsJson!)!;
         Assert.Equal(2, buyers.Count);
         Assert.True(buyers[0].PayDate > buyers[1].PayDate);

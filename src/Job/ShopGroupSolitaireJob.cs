@@ -14,6 +14,7 @@ using QuaviNia.XTime.Shop.User;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Identity;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.Uow;
 
 namespace QuaviNia.XTime.Shop.Tasks.Job;
 
@@ -35,6 +36,7 @@ public class ShopGroupSolitaireJob : IJob
     private readonly IUsersRepository _usersRepository;
     private readonly GroupSolitaireGoodsManager _groupSolitaireGoodsManager;
     private readonly GroupSolitaireOrderManager _groupSolitaireOrderManager;
+    private readonly UnitOfWorkManager _unitOfWorkManager;
     /// <summary>
     /// Parsed when the job is constructed; a missing or malformed DefaultData:TenantId setting
     /// makes construction throw.
@@ -51,7 +53,8 @@ public class ShopGroupSolitaireJob : IJob
         GroupSolitaireManager groupSolitaireManager,
         IUsersRepository usersRepository,
         GroupSolitaireGoodsManager groupSolitaireGoodsManager,
-        GroupSolitaireOrderManager groupSolitaireOrderManager)
+        GroupSolitaireOrderManager groupSolitaireOrderManager,
+        UnitOfWorkManager unitOfWorkManager)
     {
         _logger = logger;
         _currentTenant = currentTenant;
@@ -64,6 +67,7 @@ public class ShopGroupSolitaireJob : IJob
         _usersRepository = usersRepository;
         _groupSolitaireGoodsManager = groupSolitaireGoodsManager;
         _groupSolitaireOrderManager = groupSolitaireOrderManager;
+        _unitOfWorkManager = unitOfWorkManager;
     }
 
     public async Task Execute(IJobExecutionContext context)
@@ -108,6 +112,7 @@ public class ShopGroupSolitaireJob : IJob
                 {
                     foreach (var groupSolitaireId in groupSolitaireIds)
                     {
+                        using var uow = _unitOfWorkManager.Begin();
                         // Campaigns that no longer exist, or have no goods, are skipped without
                         // marking their orders, so those orders are fetched again on every run.
                         var shopGroupSolitaire = (await _groupSolitaireRepository.GetListAsync(x => x.Id == groupSolitaireId)).FirstOrDefault();
@@ -203,7 +208,7 @@ public class ShopGroupSolitaireJob : IJob
                                             {
                                                 await _groupSolitaireGoodsManager.UpdatePurchaseCountAsync(
                                                     shopGroupSolitaireGood,
-                                                    shopOrderGoods.Where(x => x.SKUId == shopOrderGoodsSkuId).Count());
+                                                    shopOrderGoods.Where(x => x.SKUId == shopOrderGoodsSkuId).Sum(x => x.Count));
                                                 UpdateShopGroupSolitaireGoods.Add(shopGroupSolitaireGood);
                                             }
                                         }
@@ -250,9 +255,9 @@ public class ShopGroupSolitaireJob : IJob
                                     await _groupSolitaireManager.UpdateJoinCountAsync(shopGroupSolitaire,
                                         shopOrders.Count);
 
-                                    // The campaign and its goods are saved before the orders are
-                                    // marked, so a failure between these steps leaves orders
-                                    // unmarked and the next run adds their counts again.
+                                    // The campaign, its goods and the marked orders are saved
+                                    // together when the unit of work completes, so a failure
+                                    // leaves all of them for the next run to count once.
                                     await _groupSolitaireRepository.UpdateAsync(shopGroupSolitaire);
                                     await _groupSolitaireGoodsRepository.UpdateManyAsync(UpdateShopGroupSolitaireGoods);
 
@@ -272,6 +277,7 @@ public class ShopGroupSolitaireJob : IJob
                                         await _groupSolitaireOrderRepository.UpdateManyAsync(
                                             shopGroupSolitaireOrderSynchronous);
                                     }
+                                    await uow.CompleteAsync();
                                 }
                             }
                         }

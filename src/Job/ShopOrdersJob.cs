@@ -13,6 +13,7 @@ using Volo.Abp.Data;
 using QuaviNia.XTime.Shop.Shop;
 using QuaviNia.XTime.Shop.User.Manager;
 using QuaviNia.XTime.Shop.User;
+using Volo.Abp.Uow;
 
 namespace QuaviNia.XTime.Shop.Tasks.Job
 {
@@ -34,6 +35,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
         private readonly IUserCouponsRepository _userCouponsRepository;
         private readonly UserCouponsManager _userCouponsManager;
         private readonly IShopLinkedMallAppService _shopLinkedMallAppService;
+        private readonly UnitOfWorkManager _unitOfWorkManager;
         /// <summary>
         /// Same tenant rule as the group-buy job: only the configured tenant is processed.
         /// </summary>
@@ -48,7 +50,8 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
             IOrderGrouponRepository orderGrouponRepository,
             IUserCouponsRepository userCouponsRepository,
             UserCouponsManager userCouponsManager,
-            IShopLinkedMallAppService shopLinkedMallAppService)
+            IShopLinkedMallAppService shopLinkedMallAppService,
+            UnitOfWorkManager unitOfWorkManager)
         {
             _logger = logger;
             _currentTenant = currentTenant;
@@ -61,6 +64,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
             _userCouponsRepository = userCouponsRepository;
             _userCouponsManager = userCouponsManager;
             _shopLinkedMallAppService = shopLinkedMallAppService;
+            _unitOfWorkManager = unitOfWorkManager;
         }
 
         public async Task Execute(IJobExecutionContext context)
@@ -100,11 +104,12 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
 
                     foreach (var totalOrder in totalOrderList)
                     {
+                        using var uow = _unitOfWorkManager.Begin();
                         //修改状态
                         await _totalOrderManager.UpdateShopTotalOrderStatus(totalOrder, OrderStatus.已关闭);
-                        // Each total order is saved on its own before its orders are processed, so
-                        // an exception later in the loop leaves the earlier total orders closed
-                        // and the rest pending for the next run.
+                        // Each total order is saved with its orders, stock and coupon when its unit
+                        // of work completes, so an exception later in the loop leaves the earlier
+                        // total orders closed and this one and the rest pending for the next run.
                         await _totalOrdersRepository.UpdateAsync(totalOrder);
 
                         //修改订单状态
@@ -150,6 +155,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                                 await _userCouponsRepository.UpdateAsync(userCoupons);
                             }
                         }
+                        await uow.CompleteAsync();
                     }
                 }
             }
@@ -172,6 +178,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                 {
                     foreach (var totalOrder in totalOrderList)
                     {
+                        using var uow = _unitOfWorkManager.Begin();
                         await _totalOrderManager.UpdateShopTotalOrderStatus(totalOrder, OrderStatus.已签收);
                         // Status and sign time are both set before the single UpdateAsync, so they
                         // are saved together.
@@ -200,6 +207,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                                 await _orderGoodsRepository.UpdateManyAsync(orderGoods);
                             }
                         }
+                        await uow.CompleteAsync();
                     }
                 }
             }

@@ -4,12 +4,14 @@ using Microsoft.EntityFrameworkCore;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
+using Volo.Abp.Uow;
 
 namespace Volo.Abp.EntityFrameworkCore;
 
 /// <summary>
-/// A repository over the scoped <typeparamref name="TDbContext"/>. Every write is saved at once,
-/// as ABP saves a repository call made outside a unit of work, whatever autoSave says.
+/// A repository over the scoped <typeparamref name="TDbContext"/>. A write is saved at once, as ABP
+/// saves a repository call made outside a unit of work, whatever autoSave says; inside one, it is
+/// saved when the unit of work completes.
 /// </summary>
 public abstract class EfCoreRepository<TDbContext, TEntity, TKey> : IRepository<TEntity, TKey>, ITransientDependency
     where TDbContext : DbContext
@@ -38,7 +40,7 @@ public abstract class EfCoreRepository<TDbContext, TEntity, TKey> : IRepository<
     public async Task<TEntity> InsertAsync(TEntity entity, bool autoSave = false)
     {
         _dbContext.Add(entity);
-        await _dbContext.SaveChangesAsync();
+        await SaveChangesAsync();
         return entity;
     }
 
@@ -46,14 +48,14 @@ public abstract class EfCoreRepository<TDbContext, TEntity, TKey> : IRepository<
     public async Task InsertManyAsync(IEnumerable<TEntity> entities, bool autoSave = false)
     {
         _dbContext.AddRange(entities);
-        await _dbContext.SaveChangesAsync();
+        await SaveChangesAsync();
     }
 
     /// <inheritdoc />
     public async Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false)
     {
         _dbContext.Update(entity);
-        await _dbContext.SaveChangesAsync();
+        await SaveChangesAsync();
         return entity;
     }
 
@@ -61,6 +63,13 @@ public abstract class EfCoreRepository<TDbContext, TEntity, TKey> : IRepository<
     public async Task UpdateManyAsync(IEnumerable<TEntity> entities, bool autoSave = false)
     {
         _dbContext.UpdateRange(entities);
-        await _dbContext.SaveChangesAsync();
+        await SaveChangesAsync();
+    }
+
+    private Task SaveChangesAsync()
+    {
+        if (UnitOfWork.Current == null) return _dbContext.SaveChangesAsync();
+        UnitOfWork.Current.Add(_dbContext);
+        return Task.CompletedTask;
     }
 }
