@@ -35,7 +35,7 @@ internal class UnitOfWork : IUnitOfWork
 {
     private static readonly AsyncLocal<UnitOfWork?> _current = new();
     private readonly UnitOfWork? _outer = _current.Value;
-    private readonly List<DbContext> _dbContexts = new();
+    private readonly HashSet<DbContext> _dbContexts = new();
     private bool _isCompleted;
 
     public UnitOfWork()
@@ -53,7 +53,7 @@ internal class UnitOfWork : IUnitOfWork
     /// </summary>
     public void Add(DbContext dbContext)
     {
-        if (!_dbContexts.Contains(dbContext)) _dbContexts.Add(dbContext);
+        _dbContexts.Add(dbContext);
     }
 
     /// <inheritdoc />
