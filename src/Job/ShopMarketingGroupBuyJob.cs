@@ -94,7 +94,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                 _currentTenant.Change(TenantId);
                 // Picks campaigns still in progress whose end time has passed; DateTime.Now is
                 // local time, so EndTime must be stored in the same clock.
-                var shopMarketingGroupBuyList = await _marketingGroupBuyRepository.GetListAsync(x => (int)x.Status == (int)ShopMarketingGroupBuyStatus.拼团中 && x.EndTime <= DateTime.Now);
+                var shopMarketingGroupBuyList = await _marketingGroupBuyRepository.GetListAsync(x => x.Status == ShopMarketingGroupBuyStatus.拼团中 && x.EndTime <= DateTime.Now);
 
                 if (shopMarketingGroupBuyList.Any())
                 {
@@ -121,7 +121,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                         // Only paid group-buy orders move on; unpaid ones keep their current
                         // status.
                         var shopMarketingGroupBuyOrderGoodsSkuList = await _marketingGroupBuyOrderRepository.GetListAsync(x => shopMarketingGroupBuyIds.Contains(x.GroupBuyId)
-                        && (int)x.PaymentStatus == (int)ShopPaymentStatus.客户已付款);
+                        && x.PaymentStatus == ShopPaymentStatus.客户已付款);
 
                         if (shopMarketingGroupBuyOrderGoodsSkuList.Any())
                         {
