@@ -154,8 +154,8 @@ public class ShopAfterSalesOrderJob : IJob
                                         //取消退款申请
                                         string result = await _shopLinkedMallAppService.CancelRefund4DistributionAsync(new CancelRefund4DistributionRequestDto()
                                         {
-                                            MainDistributionOrderId = shopLinkedMallSubOrderAfterSale!.MainDistributionOrderId,
-                                            SubDistributionOrderId = shopLinkedMallSubOrderAfterSale!.SubDistributionOrderId,
+                                            MainDistributionOrderId = shopLinkedMallSubOrderAfterSale.MainDistributionOrderId,
+                                            SubDistributionOrderId = shopLinkedMallSubOrderAfterSale.SubDistributionOrderId,
                                             DisputeId = shopLinkedMallSubOrderAfterSale.DisputeId
                                         });
 
@@ -163,7 +163,7 @@ public class ShopAfterSalesOrderJob : IJob
                                         // the case stays cancelled locally either way.
                                         if (string.IsNullOrEmpty(result))
                                         {
-                                            _logger.LogError($"-----售后，取消分销采购订单退款申请异常：MainDistributionOrderId：{shopLinkedMallSubOrderAfterSale!.MainDistributionOrderId}，SubDistributionOrderId：{shopLinkedMallSubOrderAfterSale!.SubDistributionOrderId}，异常信息：{result}！");
+                                            _logger.LogError($"-----售后，取消分销采购订单退款申请异常：MainDistributionOrderId：{shopLinkedMallSubOrderAfterSale.MainDistributionOrderId}，SubDistributionOrderId：{shopLinkedMallSubOrderAfterSale.SubDistributionOrderId}，异常信息：{result}！");
                                         }
                                         _logger.LogInformation($"-----售后，企业购商品售后，取消分销采购订单退款申请，AfterSaleOrderId：{item.Id}");
                                     }

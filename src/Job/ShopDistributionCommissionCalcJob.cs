@@ -48,7 +48,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                     var jobParam = context.JobDetail.JobDataMap["JobParam"].ToString();
                     if (!string.IsNullOrEmpty(jobParam))
                     {
-                        args = JsonHelper.Deserialize<ShopDistributionCommissionCalcJobArgs>(jobParam!)!;
+                        args = JsonHelper.Deserialize<ShopDistributionCommissionCalcJobArgs>(jobParam)!;
                     }
 
                     _logger.LogInformation("ShopDistributionCommissionCalcJob,tenantId:{ArgsTenantId},siteCode:{SiteCode}", args.TenantId, args.SiteCode);
