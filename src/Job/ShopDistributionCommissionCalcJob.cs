@@ -6,7 +6,6 @@ using QuaviNia.XTime.Common.ComponentModel;
 using QuaviNia.XTime.Helper;
 using QuaviNia.XTime.Shop.Distribution.Dto;
 using QuaviNia.XTime.Shop.Shop;
-using QuaviNia.XTime.Shop.Shop.Dto;
 
 namespace QuaviNia.XTime.Shop.Tasks.Job
 {
@@ -63,7 +62,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
 
                 // The returned result is not inspected; success is logged whenever no exception is
                 // thrown.
-                ShopDistributionCommissionCalcResultDto calcResponse = await _shopDistributionAppService.CommissionCalcFunctionAsync(beginSearchTime, endSearchTime, args.SiteCode);
+                await _shopDistributionAppService.CommissionCalcFunctionAsync(beginSearchTime, endSearchTime, args.SiteCode);
                 _logger.LogInformation($"商城商品分销佣金计算成功");
             }
             catch (Exception ex)

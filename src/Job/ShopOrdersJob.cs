@@ -119,7 +119,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                             foreach (var order in orders)
                             {
                                 //还原库存
-                                var result = await _shopOrdersAppService.UpdateShopGoodsStockFunctionAsync(order.Id);
+                                await _shopOrdersAppService.UpdateShopGoodsStockFunctionAsync(order.Id);
 
                                 await _totalOrderManager.UpdateShopOrderStatus(order, OrderStatus.已关闭);
                             }
