@@ -120,14 +120,14 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                         var shopMarketingGroupBuyIds = UpdateShopMarketingGroupBuy.Select(x => x.Id).ToList();
                         // Only paid group-buy orders move on; unpaid ones keep their current
                         // status.
-                        var shopMarketingGroupBuyOrderGoodsSkuList = await _marketingGroupBuyOrderRepository.GetListAsync(x => shopMarketingGroupBuyIds.Contains(x.GroupBuyId)
+                        var shopMarketingGroupBuyOrderList = await _marketingGroupBuyOrderRepository.GetListAsync(x => shopMarketingGroupBuyIds.Contains(x.GroupBuyId)
                         && x.PaymentStatus == ShopPaymentStatus.客户已付款);
 
-                        if (shopMarketingGroupBuyOrderGoodsSkuList.Any())
+                        if (shopMarketingGroupBuyOrderList.Any())
                         {
                             // Duplicate total order ids are not removed; Contains in the later
                             // queries makes duplicates harmless.
-                            var totalOrderIds = shopMarketingGroupBuyOrderGoodsSkuList.Select(x => x.TotalOrderId).ToList();
+                            var totalOrderIds = shopMarketingGroupBuyOrderList.Select(x => x.TotalOrderId).ToList();
                             await MarketingGroupBuy(totalOrderIds, OrderStatus.已出单);
                         }
                     }
