@@ -176,9 +176,9 @@ public class ShopAfterSalesOrderJob : IJob
                                     newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecordUserReceivedGoods);
 
                                     //售后订单操作
-                                    var newShopAfterSalesOrderRecordComplated = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, XTime.Shop.Enum.AfterSaleStatus.已完成, "售后完成", XTime.Shop.Enum.OperatorType.系统);
-                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordComplated, null!, string.Empty, XTime.Shop.Enum.OperatorType.系统);
-                                    newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecordComplated);
+                                    var newShopAfterSalesOrderRecordCompleted = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, XTime.Shop.Enum.AfterSaleStatus.已完成, "售后完成", XTime.Shop.Enum.OperatorType.系统);
+                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordCompleted, null!, string.Empty, XTime.Shop.Enum.OperatorType.系统);
+                                    newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecordCompleted);
                                     await _afterSalesOrdersManager.UpdateAfterSaleOrderFinishTime(item, DateTime.Now);
                                 }
                             

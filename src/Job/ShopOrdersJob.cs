@@ -75,7 +75,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
                 await CloseShopTotalOrders();
                 // Closing runs before completion; an exception inside either method is caught
                 // there, so one failing does not stop the other.
-                await ComplatedShopTotalOrders();
+                await CompletedShopTotalOrders();
                 _logger.LogInformation("-----合单状态处理结束！");
             }
             catch (Exception e)
@@ -165,7 +165,7 @@ namespace QuaviNia.XTime.Shop.Tasks.Job
             }
         }
 
-        public async Task ComplatedShopTotalOrders()
+        public async Task CompletedShopTotalOrders()
         {
             try
             {
