@@ -105,7 +105,7 @@ public class ShopAfterSalesOrderJob : IJob
             // seller (returned) are candidates.
             var shopAfterSalesOrderList = await _afterSalesOrdersRepository
                 .GetListAsync(x => (x.AfterSaleStatus == AfterSaleStatus.卖家审核通过 || x.AfterSaleStatus == AfterSaleStatus.买家已退货) &&
-                (x.AfterSaleType == XTime.Shop.Enum.AfterSaleType.仅退款 || x.AfterSaleType == XTime.Shop.Enum.AfterSaleType.退货退款));
+                (x.AfterSaleType == AfterSaleType.仅退款 || x.AfterSaleType == AfterSaleType.退货退款));
             if (shopAfterSalesOrderList.Any())
             {
                 var shopAfterSalesOrderIds = shopAfterSalesOrderList.Select(x => x.Id).ToList();
@@ -133,13 +133,13 @@ public class ShopAfterSalesOrderJob : IJob
                             if (ordersGoods == null) continue;
                             List<AfterSalesOrderRecords> newShopAfterSalesOrderRecordList = new List<AfterSalesOrderRecords>();
                             //售后订单中的售后状态处理
-                                if (item.AfterSaleStatus == XTime.Shop.Enum.AfterSaleStatus.卖家审核通过)
+                                if (item.AfterSaleStatus == AfterSaleStatus.卖家审核通过)
                                 {
                                     //售后订单操作
-                                    var newShopAfterSalesOrderRecord = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, XTime.Shop.Enum.AfterSaleStatus.卖家已取消, "超时未发货，系统自动取消", XTime.Shop.Enum.OperatorType.系统);
+                                    var newShopAfterSalesOrderRecord = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, AfterSaleStatus.卖家已取消, "超时未发货，系统自动取消", OperatorType.系统);
                                     // Each status change gets both a status record and a
                                     // negotiation history entry.
-                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecord, null!, string.Empty, XTime.Shop.Enum.OperatorType.系统);
+                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecord, null!, string.Empty, OperatorType.系统);
                                     newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecord);
                                     // Cancelled cases get a close time; the other branch sets a
                                     // finish time instead.
@@ -171,13 +171,13 @@ public class ShopAfterSalesOrderJob : IJob
                                 else
                                 {
                                     //售后订单操作
-                                    var newShopAfterSalesOrderRecordUserReceivedGoods = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, XTime.Shop.Enum.AfterSaleStatus.卖家已收货, "超时未收货，系统自动收货", XTime.Shop.Enum.OperatorType.系统);
-                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordUserReceivedGoods, null!, string.Empty, XTime.Shop.Enum.OperatorType.系统);
+                                    var newShopAfterSalesOrderRecordUserReceivedGoods = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, AfterSaleStatus.卖家已收货, "超时未收货，系统自动收货", OperatorType.系统);
+                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordUserReceivedGoods, null!, string.Empty, OperatorType.系统);
                                     newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecordUserReceivedGoods);
 
                                     //售后订单操作
-                                    var newShopAfterSalesOrderRecordCompleted = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, XTime.Shop.Enum.AfterSaleStatus.已完成, "售后完成", XTime.Shop.Enum.OperatorType.系统);
-                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordCompleted, null!, string.Empty, XTime.Shop.Enum.OperatorType.系统);
+                                    var newShopAfterSalesOrderRecordCompleted = await _afterSalesOrdersManager.SystemUpdateAfterSaleStatus(item, AfterSaleStatus.已完成, "售后完成", OperatorType.系统);
+                                    await _afterSalesOrderRecordsManager.NegotiationHistory(item, newShopAfterSalesOrderRecordCompleted, null!, string.Empty, OperatorType.系统);
                                     newShopAfterSalesOrderRecordList.Add(newShopAfterSalesOrderRecordCompleted);
                                     await _afterSalesOrdersManager.UpdateAfterSaleOrderFinishTime(item, DateTime.Now);
                                 }
@@ -187,7 +187,7 @@ public class ShopAfterSalesOrderJob : IJob
                             //取消或关闭售后订单
                             await _afterSalesOrdersRepository.UpdateAsync(item, false);
                             //更新订单商品售后状态
-                            if (item.AfterSaleStatus == XTime.Shop.Enum.AfterSaleStatus.已完成)
+                            if (item.AfterSaleStatus == AfterSaleStatus.已完成)
                             {
                                 await _distributedCacheExtension.StreamAddManyAsync("ShopOrderGoodsStreamKey", new List<NameValueEntry>()
                                 {
