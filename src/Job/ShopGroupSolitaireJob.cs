@@ -75,7 +75,7 @@ public class ShopGroupSolitaireJob : IJob
         try
         {
             _logger.LogInformation("-----群接龙统计开始！");
-            //1.群接龙统计
+            //群接龙统计
             await ShopGroupSolitaireOrder();
 
             _logger.LogInformation("-----群接龙统计结束！");
